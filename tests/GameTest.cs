@@ -24,6 +24,8 @@ public abstract class GameTest
 		Time.timeScale = 1;
 		AnalyticsEvent.sent.Clear();
 		UnityEngine.Random.InitState(7);
+		MazeValues.dirList = new[] { 1, 2, 4, 8 };
+		DG.Tweening.DOTween.Init();
 	}
 
 	protected static void Load(string scene)
@@ -98,19 +100,29 @@ public abstract class GameTest
 		return (item.cellX, item.cellY);
 	}
 
-	// Lets the basilisk appear next to the player and waits until it has caught them.
-	protected static void LoseToBasilisk(MazeManager maze)
+	protected static MazeCell Next(Maze grid, Player player, int dir)
+		=> grid[player.cellX + (dir == 4 ? 1 : dir == 8 ? -1 : 0), player.cellY + (dir == 2 ? 1 : dir == 1 ? -1 : 0)];
+
+	// Hops about until the basilisk appears the given distance ahead; answers the last hop's direction.
+	protected static int HopAfterFade(MazeManager maze, int distance, int hops = 40)
 	{
 		var player = maze.player;
 		player.hopsToBasilisk = 1;
-		player.basiliskSpawnDis = 1;
-		Assert.True(Until(() => player.lightSource.localScale.x == 1));
-		for (int i = 0; i < 40 && !player.spawnedBasilisk; i++)
+		player.basiliskSpawnDis = distance;
+		Assert.True(Until(() => player.lightSource.localScale.x == player.normalLight));
+		int dir = 0;
+		for (int i = 0; i < hops && !player.spawnedBasilisk; i++)
 		{
-			int open = new[] { 1, 2, 4, 8 }.First(d => !maze.mazeGrid[player.cellX + (d == 4 ? 1 : d == 8 ? -1 : 0), player.cellY + (d == 2 ? 1 : d == 1 ? -1 : 0)].Closed());
-			Hop(player, open);
-			Until(() => player.lightSource.localScale.x == player.fadedLight, 2);
+			if (i > 0) Until(() => player.lightSource.localScale.x == player.fadedLight, 2);
+			dir = Enumerable.Range(i, 4).Select(k => 1 << k % 4).First(d => !Next(maze.mazeGrid, player, d).Closed());
+			Hop(player, dir);
 		}
+		return dir;
+	}
+
+	protected static void LoseToBasilisk(MazeManager maze)
+	{
+		HopAfterFade(maze, 1);
 		Assert.True(Until(() => maze.hudGameOver.activeSelf));
 	}
 }

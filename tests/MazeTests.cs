@@ -72,6 +72,7 @@ public class MazeTests : GameTest
 	[Fact]
 	public void WallTilesFollowTheirNeighbours()
 	{
+		UnityEngine.Random.InitState(1);
 		Load("Maze");
 		var maze = Find<MazeManager>();
 		var grid = maze.mazeGrid;
@@ -127,9 +128,6 @@ public class MazeTests : GameTest
 		Assert.Equal(3, player.stepsTaken);
 		Assert.True(player.timeTaken > 0.5f);
 	}
-
-	static MazeCell Next(Maze grid, Player player, int dir)
-		=> grid[player.cellX + (dir == 4 ? 1 : dir == 8 ? -1 : 0), player.cellY + (dir == 2 ? 1 : dir == 1 ? -1 : 0)];
 
 	[Fact]
 	public void TouchPicksTheSectorAroundThePlayerAndArrowsOnlyKnowFourDirections()
