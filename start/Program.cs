@@ -144,7 +144,7 @@ public static class Program
 			if (text != null) shows.Add("text \"" + text.text + "\"");
 			if (image != null) shows.Add("image " + image.sprite?.name);
 			if (skeleton != null && skeleton.AnimationState != null)
-				shows.Add("animation " + skeleton.AnimationState.GetCurrent(0)?.Animation.Name + " skin " + skeleton.Skeleton.skin
+				shows.Add("animation " + skeleton.AnimationState.GetCurrent(0)?.Animation.Name + (skeleton.Skeleton.skin != null ? " skin " + skeleton.Skeleton.skin : "")
 					+ string.Concat(skeleton.Skeleton.attachments.Where(a => a.Value != null).Select(a => " " + a.Key + "=" + a.Value)));
 			if (audio != null && audio.isPlaying) shows.Add("playing " + audio.clip?.name);
 			if (slider != null) shows.Add("value " + slider.value.ToString(CultureInfo.InvariantCulture));

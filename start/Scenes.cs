@@ -246,7 +246,7 @@ public static class Scenes
 	{
 		var item = Add<T>(name, parent);
 		item.gameObject.AddComponent<SpriteRenderer>();
-		item.gameObject.AddComponent<AudioSource>();
+		item.gameObject.AddComponent<AudioSource>().clip = Art<AudioClip>(name + "Sound");
 		item.sparkles = Add<ParticleSystem>("Sparkles", item.transform);
 		item.sparkles.isPlaying = true;
 		item.gameObject.SetActive(false);

@@ -20,13 +20,12 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) => !(a == b);
 
 		public static T Instantiate<T>(T original) where T : Object => Engine.Clone(original, null, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Clone(original, parent, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object
 			=> Engine.Clone(original, parent, t => t.SetPositionAndRotation(position, rotation));
 
 		// Destroyed at the end of the frame.
 		public static void Destroy(Object obj) => Engine.toDestroy.Add(obj);
-		public static void DontDestroyOnLoad(Object target) => ((target as GameObject) ?? ((Component)target).gameObject).keep = true;
+		public static void DontDestroyOnLoad(Object target) => ((GameObject)target).keep = true;
 		public static T FindObjectOfType<T>() where T : Object => Engine.Live().OfType<T>().FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object => Engine.Live().OfType<T>().ToArray();
 	}
