@@ -308,7 +308,7 @@ public static class Scenes
 
 	static SkeletonData Skeleton(params string[] animations)
 	{
-		var data = new SkeletonData { name = "Skeleton", skins = Skins.ToList() };
+		var data = new SkeletonData { skins = Skins.ToList() };
 		foreach (var spec in animations)
 		{
 			var parts = spec.Split('/');

@@ -87,10 +87,9 @@ public class PlayTests : GameTest
 	{
 		var maze = Maze();
 		var player = maze.player;
-		HopAfterFade(maze, 50, 1);
+		HopAfterFade(maze, 50, 6);
 		Assert.Equal("FadeMusic", Music(maze));
 		Assert.Equal("LightFadeOut", player.src_light.clip.name);
-		HopAfterFade(maze, 50, 6);
 		Assert.Equal(player.fadedLight, player.lightSource.localScale.x);
 		Assert.False(player.spawnedBasilisk);
 		Assert.False(maze.basilisk.gameObject.activeSelf);
