@@ -112,11 +112,7 @@ public class Basilisk : GridHopper
 	/// </summary>
 	public void Teleport(int x, int y, int dir)
 	{
-		mazeGrid[cellX, cellY].Remove(id);
-		cellX = x;
-		cellY = y;
-		mazeGrid[cellX, cellY].Put(id);
-		transform.position = new Vector2(cellX * mazeObj.squareSize, -cellY * mazeObj.squareSize);
+		MoveTo(x, y);
 		ChangeAnimation(dir);
 	}
 

@@ -56,14 +56,22 @@ public abstract class GridHopper : MonoBehaviour
 			return false;
 		}
 
+		MoveTo(x, y);
+		ChangeAnimation(dir);
+		lastHopTime = Time.time;
+		return true;
+	}
+
+	/// <summary>
+	/// Carries the id flag to the cell and stands on it.
+	/// </summary>
+	protected void MoveTo(int x, int y)
+	{
 		mazeGrid[cellX, cellY].Remove(id);
 		cellX = x;
 		cellY = y;
 		mazeGrid[cellX, cellY].Put(id);
 		transform.position = new Vector2(cellX * mazeObj.squareSize, -cellY * mazeObj.squareSize);
-		ChangeAnimation(dir);
-		lastHopTime = Time.time;
-		return true;
 	}
 
 	protected abstract void ChangeAnimation(int dir);
