@@ -152,13 +152,12 @@ namespace Spine.Unity
 		public SpineAttachment(bool currentSkinOnly, bool returnAttachmentPath, bool placeholdersOnly, string slotField) { }
 	}
 
-	// What SkeletonGraphic and SkeletonAnimation share: the data, the starting animation and skin set
+	// What SkeletonGraphic and SkeletonAnimation share: the data, the starting animation (played once) and skin set
 	// by the scene, and the state built when awoken.
 	public class SkeletonComponent : MonoBehaviour
 	{
 		public SkeletonData skeletonData;
 		public string startingAnimation;
-		public bool startingLoop;
 		public string initialSkinName;
 		public Spine.AnimationState AnimationState { get; private set; }
 		public Skeleton Skeleton { get; private set; }
@@ -168,7 +167,7 @@ namespace Spine.Unity
 			Skeleton = new Skeleton(skeletonData);
 			AnimationState = new Spine.AnimationState(skeletonData);
 			if (!string.IsNullOrEmpty(initialSkinName)) Skeleton.SetSkin(initialSkinName);
-			if (!string.IsNullOrEmpty(startingAnimation)) AnimationState.SetAnimation(0, startingAnimation, startingLoop);
+			if (!string.IsNullOrEmpty(startingAnimation)) AnimationState.SetAnimation(0, startingAnimation, false);
 		}
 	}
 
