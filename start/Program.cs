@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using Spine.Unity;
+using Spine.Unity.Examples;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -114,7 +115,7 @@ public static class Program
 	}
 
 	// The screen: the maze, a character a cell (# wall, . open, or the first letter of what stands on
-	// it), then every active object with its position and what it shows.
+	// it), then the mixer's levels, and every active object with its position and what it shows.
 	static void Show()
 	{
 		var maze = Find<MazeManager>();
@@ -133,6 +134,13 @@ public static class Program
 				Console.WriteLine(row);
 			}
 		}
+		var options = Scenes.options;
+		if (options != null)
+			Console.WriteLine("Mixer " + string.Join(", ", new[] { "musVol", "sfxVol", "voVol" }.Select(level =>
+			{
+				options.mixer.GetFloat(level, out var db);
+				return level + " " + db.ToString("0.##", CultureInfo.InvariantCulture) + " dB";
+			})));
 		foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
 		{
 			var shows = new List<string>();
@@ -141,13 +149,20 @@ public static class Program
 			var skeleton = go.GetComponent<SkeletonComponent>();
 			var audio = go.GetComponent<AudioSource>();
 			var slider = go.GetComponent<Slider>();
-			if (text != null) shows.Add("text \"" + text.text + "\"");
+			var model = go.GetComponent<SpineboyBeginnerModel>();
+			var turn = go.transform.rotation.eulerAngles;
+			var scale = go.transform.localScale;
+			if (turn.x != 0 || turn.y != 0 || turn.z != 0) shows.Add("rotation " + turn);
+			if (scale.x != 1 || scale.y != 1 || scale.z != 1) shows.Add("scale " + scale);
+			if (text != null) shows.Add("text \"" + text.text + "\"" + (text.color.a != 1 ? " alpha " + text.color.a.ToString("0.##", CultureInfo.InvariantCulture) : ""));
 			if (image != null) shows.Add("image " + image.sprite?.name);
 			if (skeleton != null && skeleton.AnimationState != null)
 				shows.Add("animation " + skeleton.AnimationState.GetCurrent(0)?.Animation.Name + (skeleton.Skeleton.skin != null ? " skin " + skeleton.Skeleton.skin : "")
 					+ string.Concat(skeleton.Skeleton.attachments.Where(a => a.Value != null).Select(a => " " + a.Key + "=" + a.Value)));
 			if (audio != null && audio.isPlaying) shows.Add("playing " + audio.clip?.name);
+			if (audio != null && audio.lastOneShot != null) shows.Add("one-shot " + audio.lastOneShot.name);
 			if (slider != null) shows.Add("value " + slider.value.ToString(CultureInfo.InvariantCulture));
+			if (model != null) shows.Add((model.facingLeft ? "facing left" : "facing right") + (model.running ? " running" : "") + (model.jumping ? " jumping" : "") + " shots " + Scenes.shots);
 			Console.WriteLine(go.name + " " + go.transform.position + " " + string.Join(", ", shows));
 		}
 	}

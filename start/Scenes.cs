@@ -20,6 +20,8 @@ public static class Scenes
 
 	// The options panel and its sliders (music, sfx, vo) of the menu scene, for the start's clicks.
 	public static OptionsMenuManager options;
+	// The shots that the SpineExamples' model has fired, as its view would draw each one.
+	public static int shots;
 
 	public static void Register()
 	{
@@ -47,6 +49,8 @@ public static class Scenes
 		SceneManager.AddScene("SpineExamples", () =>
 		{
 			var model = Add<SpineboyBeginnerModel>("Spineboy");
+			shots = 0;
+			model.ShootEvent += () => shots++;
 			model.gameObject.AddComponent<DraggableTransform>();
 			model.gameObject.AddComponent<SpineboyBeginnerInput>().model = model;
 			var follow = MainCamera().gameObject.AddComponent<ConstrainedCamera>();
