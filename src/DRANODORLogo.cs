@@ -22,15 +22,15 @@ public class DRANODORLogo : MonoBehaviour {
 
 	void Start() {
 		if (PlayerPrefs.HasKey("musVol")) {
-			// Turns the stored slider value into mixer decibels as 20 × natural log. A value of
-			// 0.5 gives about -13.9, and 1 gives 0.
-			mixer.SetFloat("musVol", Mathf.Log(PlayerPrefs.GetFloat("musVol")) * 20.0f);
+			// Turns the stored slider value into mixer decibels as 20 × log10. A value of
+			// 0.5 gives about -6, 1 gives 0, and 0 gives the mixer's floor of -80.
+			mixer.SetFloat("musVol", Mathf.Log10(Mathf.Max(PlayerPrefs.GetFloat("musVol"), 0.0001f)) * 20.0f);
 		}
 		if (PlayerPrefs.HasKey("sfxVol")) {
-			mixer.SetFloat("sfxVol", Mathf.Log(PlayerPrefs.GetFloat("sfxVol")) * 20.0f);
+			mixer.SetFloat("sfxVol", Mathf.Log10(Mathf.Max(PlayerPrefs.GetFloat("sfxVol"), 0.0001f)) * 20.0f);
 		}
 		if (PlayerPrefs.HasKey("voVol")) {
-			mixer.SetFloat("voVol", Mathf.Log(PlayerPrefs.GetFloat("voVol")) * 20.0f);
+			mixer.SetFloat("voVol", Mathf.Log10(Mathf.Max(PlayerPrefs.GetFloat("voVol"), 0.0001f)) * 20.0f);
 		}
 
 		// Any completed animation, the intro or Skip, opens the main menu and destroys this

@@ -25,19 +25,19 @@ public class OptionsMenuManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// 20 × natural log turns the slider value into mixer decibels, so 1 gives 0 and 0.5 gives
-	/// about -13.9.
+	/// 20 × log10 turns the slider value into mixer decibels, so 1 gives 0, 0.5 gives
+	/// about -6 and 0 gives the mixer's floor of -80.
 	/// </summary>
 	public void SetMusicVolume(Slider slider) {
-		mixer.SetFloat("musVol", Mathf.Log(slider.value) * 20.0f);
+		mixer.SetFloat("musVol", Mathf.Log10(Mathf.Max(slider.value, 0.0001f)) * 20.0f);
 		PlayerPrefs.SetFloat("musVol", slider.value);
 	}
 	public void SetSFXVolume(Slider slider) {
-		mixer.SetFloat("sfxVol", Mathf.Log(slider.value) * 20.0f);
+		mixer.SetFloat("sfxVol", Mathf.Log10(Mathf.Max(slider.value, 0.0001f)) * 20.0f);
 		PlayerPrefs.SetFloat("sfxVol", slider.value);
 	}
 	public void SetVOVolume(Slider slider) {
-		mixer.SetFloat("voVol", Mathf.Log(slider.value) * 20.0f);
+		mixer.SetFloat("voVol", Mathf.Log10(Mathf.Max(slider.value, 0.0001f)) * 20.0f);
 		PlayerPrefs.SetFloat("voVol", slider.value);
 	}
 

@@ -17,7 +17,7 @@ public class MenuTests : GameTest
 		var logo = Find<DRANODORLogo>();
 		var graphic = logo.GetComponentInChildren<SkeletonGraphic>();
 		logo.mixer.GetFloat("musVol", out float db);
-		Assert.Equal(20 * Math.Log(0.5), db, 3);
+		Assert.Equal(20 * Math.Log10(0.5), db, 3);
 		Assert.False(logo.mixer.GetFloat("sfxVol", out _));
 
 		Run("press Submit");
@@ -138,7 +138,10 @@ public class MenuTests : GameTest
 		Assert.Equal(0, options.musicSlider.value);
 		var output = Console("", () => Run("click music 0.25", "click privacy", "click close"));
 		options.mixer.GetFloat("musVol", out float db);
-		Assert.Equal(20 * Math.Log(0.25), db, 3);
+		Assert.Equal(20 * Math.Log10(0.25), db, 3);
+		Run("click vo 0");
+		options.mixer.GetFloat("voVol", out db);
+		Assert.Equal(-80, db, 3);
 		Assert.Equal(0.25f, PlayerPrefs.GetFloat("musVol"));
 		Assert.Contains("OPEN URL: https://www.studio.example/privacy-policy", output);
 		Assert.False(options.gameObject.activeSelf);

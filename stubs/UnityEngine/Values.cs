@@ -47,7 +47,8 @@ namespace UnityEngine
 
 	public static class Mathf
 	{
-		public static float Log(float f) => (float)Math.Log(f);
+		public static float Log10(float f) => (float)Math.Log10(f);
+		public static float Max(float a, float b) => Math.Max(a, b);
 		public static float Atan(float f) => (float)Math.Atan(f);
 		public static float Clamp(float value, float min, float max) => Math.Min(Math.Max(value, min), max);
 	}
