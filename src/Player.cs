@@ -54,7 +54,7 @@ public class Player : GridHopper {
 	protected override void Awake() {
 		base.Awake();
 
-		id = 64;
+		id = MazeValues.DIR_Player;
 
 		sparkles = GetComponentInChildren<ParticleSystem>();
 	}
@@ -64,7 +64,7 @@ public class Player : GridHopper {
 		// Degrees of the angle between the screen's diagonal and the horizontal. With aspect 16/9
 		// it is atan(0.5625), about 29.4°, so the right sector spans ±29.4° and the up sector
 		// spans 29.4° to 150.6°.
-		separatorAngle = 57.29578f * Mathf.Atan(1 / Camera.main.aspect);
+		separatorAngle = Mathf.Rad2Deg * Mathf.Atan(1 / Camera.main.aspect);
 
 		basilisk = mazeObj.basilisk;
 
@@ -86,7 +86,7 @@ public class Player : GridHopper {
 		}
 
 		// This is checked even while escaping, so a player on the way out can still be caught.
-		if (alive && mazeGrid[cellX,cellY].Contains(32)) {
+		if (alive && mazeGrid[cellX,cellY].Contains(MazeValues.DIR_Basilisk)) {
 			alive = false;
 			ChangeAnimation(basilisk.forwardDir, "Ate");
 			mazeObj.LoseMusic();
@@ -98,17 +98,17 @@ public class Player : GridHopper {
 
 		// The exit only counts once the key is held. Setting escaping makes this branch run once,
 		// so only one countdown starts.
-		if (!escaping && hasKey && mazeGrid[cellX, cellY].Contains(16)) {
+		if (!escaping && hasKey && mazeGrid[cellX, cellY].Contains(MazeValues.DIR_Exit)) {
 			escaping = true;
 			ChangeAnimation(mazeObj.exit.side, "Escape");
 			sparkles.Stop();
 			sprite.skeleton.SetAttachment(keySlot, null);
 			StartCoroutine(mazeObj.EndGameCountdown());
 		}
-		if (!hasKey && mazeGrid[cellX,cellY].Contains(128)) {
+		if (!hasKey && mazeGrid[cellX,cellY].Contains(MazeValues.DIR_Item)) {
 			hasKey = true;
 			// The key is removed from the grid so that it can only be picked up once.
-			mazeGrid[cellX, cellY].Remove(128);
+			mazeGrid[cellX, cellY].Remove(MazeValues.DIR_Item);
 			sparkles.Play();
 			sprite.skeleton.SetAttachment(keySlot, keyImage);
 		}
@@ -123,13 +123,13 @@ public class Player : GridHopper {
 		triedDir = TouchNDrag();
 
 		if (CnControls.CnInputManager.GetButton("Up")) {
-			triedDir = 1;
+			triedDir = MazeValues.DIR_U;
 		} else if (CnControls.CnInputManager.GetButton("Down")) {
-			triedDir = 2;
+			triedDir = MazeValues.DIR_D;
 		} else if (CnControls.CnInputManager.GetButton("Right")) {
-			triedDir = 4;
+			triedDir = MazeValues.DIR_R;
 		} else if (CnControls.CnInputManager.GetButton("Left")) {
-			triedDir = 8;
+			triedDir = MazeValues.DIR_L;
 		}
 
 		if (moving) {
@@ -209,23 +209,23 @@ public class Player : GridHopper {
 
 			// Atan only covers -90° to 90°. The two left-side quadrants are shifted so the angle
 			// spans -180° to 180°.
-			float angle = 57.29578f * Mathf.Atan(touchRelPos.y / touchRelPos.x);
+			float angle = Mathf.Rad2Deg * Mathf.Atan(touchRelPos.y / touchRelPos.x);
 			if (touchRelPos.x < 0 && touchRelPos.y > 0)
 				angle = 180 + angle;
 			if (touchRelPos.x < 0 && touchRelPos.y < 0)
 				angle = -180 + angle; 
 
 			if (angle < separatorAngle && angle >= -separatorAngle) {
-				dir = 4; 
+				dir = MazeValues.DIR_R; 
 			}
 			else if (angle < 180 - separatorAngle && angle >= separatorAngle) {
-				dir = 1;
+				dir = MazeValues.DIR_U;
 			}
 			else if (angle < -separatorAngle && angle >= -180 + separatorAngle) {
-				dir = 2;
+				dir = MazeValues.DIR_D;
 			}
 			else {
-				dir = 8;
+				dir = MazeValues.DIR_L;
 			}
 		}
 
@@ -299,7 +299,7 @@ public class Player : GridHopper {
 		int spawnY = 0;
 
 		switch(dir) {
-		case 1:
+		case MazeValues.DIR_U:
 			for (int i=1; i <= basiliskSpawnDis && spawnCell; i++) {
 				if (mazeGrid[cellX,cellY-i].Closed() == true) {
 					spawnCell = false;
@@ -310,7 +310,7 @@ public class Player : GridHopper {
 				spawnY = cellY - basiliskSpawnDis;
 			}
 			break;
-		case 2:
+		case MazeValues.DIR_D:
 			for (int i=1; i <= basiliskSpawnDis && spawnCell; i++) {
 				if (mazeGrid[cellX,cellY+i].Closed() == true) {
 					spawnCell = false;
@@ -321,7 +321,7 @@ public class Player : GridHopper {
 				spawnY = cellY + basiliskSpawnDis;
 			}
 			break;
-		case 4:
+		case MazeValues.DIR_R:
 			for (int i=1; i <= basiliskSpawnDis && spawnCell; i++) {
 				if (mazeGrid[cellX+i,cellY].Closed() == true) {
 					spawnCell = false;
@@ -332,7 +332,7 @@ public class Player : GridHopper {
 				spawnY = cellY;
 			}
 			break;
-		case 8:
+		case MazeValues.DIR_L:
 			for (int i=1; i <= basiliskSpawnDis && spawnCell; i++) {
 				if (mazeGrid[cellX-i,cellY].Closed() == true) {
 					spawnCell = false;

@@ -47,6 +47,7 @@ namespace UnityEngine
 
 	public static class Mathf
 	{
+		public const float Rad2Deg = (float)(180 / Math.PI);
 		public static float Log10(float f) => (float)Math.Log10(f);
 		public static float Max(float a, float b) => Math.Max(a, b);
 		public static float Atan(float f) => (float)Math.Atan(f);
