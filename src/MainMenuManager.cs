@@ -77,7 +77,7 @@ public class MainMenuManager : MonoBehaviour {
         Debug.Log("Sent LevelStart analytic event: " + AnalyticsEvent.LevelStart(0, dataDictionary));
 
         // The maze gets this menu so it can return to it. The menu hides itself until then.
-        var maze = (MazeManager)Instantiate(mazeObj);
+        var maze = Instantiate(mazeObj);
         maze.menu = this;
         gameObject.SetActive(false);
     }

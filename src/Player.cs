@@ -117,10 +117,8 @@ public class Player : GridHopper {
 			return;
 		}
 
-		int triedDir = 0;
-
 		// Buttons override touch. A held direction from StartMoving overrides both.
-		triedDir = TouchNDrag();
+		int triedDir = TouchNDrag();
 
 		if (CnControls.CnInputManager.GetButton("Up")) {
 			triedDir = MazeValues.DIR_U;
@@ -201,7 +199,7 @@ public class Player : GridHopper {
 		int dir = 0;
 
 		if (Input.GetButton("Submit")) {
-			Vector2 touchPos = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition);
+			Vector2 touchPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			Vector2 touchRelPos = touchPos - (Vector2)transform.position;
 			if (touchRelPos.magnitude < minTouchNDragDist) {
 				return 0;
